@@ -36,6 +36,7 @@ namespace LansaLin.Gobble.Services
 
         public void SendData(string clsname,string method,object[] para)
         {
+            DataReceiver?.Invoke(JsonHelper.SerializeObjectByNewtonJson(new { clsname, method, para }));
         }
 
         public void Dispose()
