@@ -404,6 +404,7 @@ namespace LansaLin.Gobble
         {
             if (string.IsNullOrWhiteSpace(name))
                 return null;
+            name = GetViewTypeName(ResolveViewType(name)) ?? name;
             object view = null;
             if (nameToInstanceMapping.ContainsKey(name))
                 view = nameToInstanceMapping[name];
