@@ -309,7 +309,7 @@ namespace LansaLin.Gobble
         /// <param name="code"></param>
         public void RestorePlugin(int code)
         {
-            var plugin = ModulePluginPlugins.FirstOrDefault(lazyPlugin => lazyPlugin.Value.Code == code);
+            var plugin = ModulePluginPlugins?.FirstOrDefault(lazyPlugin => lazyPlugin.Value.Code == code);
             if (plugin == null)
             {
                 Log.Error($"待恢复的插件不存在,插件ID={code}");
@@ -369,6 +369,10 @@ namespace LansaLin.Gobble
                         }
                     }
                     catch (System.Reflection.ReflectionTypeLoadException)
+                    {
+                        break;
+                    }
+                    catch (ArgumentOutOfRangeException)
                     {
                         break;
                     }
@@ -446,7 +450,7 @@ namespace LansaLin.Gobble
                 }
                 catch (ReflectionTypeLoadException ex)
                 {
-                    types = ex.Types;
+                    types = ex.Types.Where(t => t != null).ToArray();
                 }
                 foreach (Type item in types)
                     yield return item;

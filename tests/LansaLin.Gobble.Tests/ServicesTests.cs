@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Com.Example.Grpc.Chat;
 using Grpc.Core;
+using Jalratro.Host;
 using LansaLin.Commons;
 using LansaLin.Dal.Commons;
 using LansaLin.Entities.Entities;
@@ -82,9 +83,11 @@ namespace LansaLin.Gobble.Tests
             CompetenceServerContext.ClientModules[user.UserId] = new List<int> { 2, 5 };
             BradeRex.CurrentUser = user;
 
-            new PluginsManager();
+            var manager = new PluginsManager();
 
             Assert.Equal(new List<ModulePluginType> { (ModulePluginType)2, (ModulePluginType)5 }, user.UserModules);
+            // no plugin is loaded yet: restoring one only logs that it is missing
+            manager.RestorePlugin(2);
         }
 
         [Fact]
@@ -120,6 +123,17 @@ namespace LansaLin.Gobble.Tests
             Assert.IsType<SampleView>(view);
             Assert.Same(view, locator.ResolveView(typeof(SampleView).FullName));
             Assert.Null(locator.ResolveView(""));
+            Assert.Null(locator.ResolveView("NoSuchView"));
+        }
+
+        [Fact]
+        public void PassesOverTypesThatFailToLoad()
+        {
+            // reading the members of the host stand-in's Plugin, whose view is WPF's, fails its type load under Mono,
+            // which has no PresentationFramework; its assembly's GetTypes then holds null in its place
+            Record.Exception(() => typeof(Plugin).GetProperties());
+            var locator = new SingleInstanceViewLocator(typeof(PluginController).Assembly);
+            Assert.IsType<PluginController>(locator.ResolveView(nameof(PluginController)));
             Assert.Null(locator.ResolveView("NoSuchView"));
         }
     }
