@@ -51,7 +51,7 @@ namespace LansaLin.Gobble.Services
     public class GobbleServicesPort
     {
         public static Int32 _port = 5300;
-        static bool FristGetPort = true;
+        static bool FirstGetPort = true;
 
         public static Int32 Port
         {
